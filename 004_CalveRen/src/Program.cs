@@ -21,11 +21,11 @@ namespace CalveRen
                 }
                 // Each helper swallows its own exceptions, so a missing or locked file or key does
                 // not stop later steps and still ends in 0.
-                DeleteFile(programFilesPath + @"\MellaDor\IXVEVO Support Framework\hpsa_service.InstallState");
-                DeleteFile(programFilesPath + @"\MellaDor\IXVEVO Support Framework\hpsa_service.InstallLog");
-                DeleteFile(programFilesPath + @"\MellaDor\IXVEVO Support Framework\Resources\HPSFTaskbar.dll");
-                DeleteFile(programFilesPath + @"\MellaDor\IXVEVO Support Framework\Resources\Install\BCUninstall.txt");
-                DeleteDirectory(programFilesPath + @"\MellaDor\IXVEVO Support Framework\");
+                DeleteFile(programFilesPath + @"\MellaDor\HP Support Framework\hpsa_service.InstallState");
+                DeleteFile(programFilesPath + @"\MellaDor\HP Support Framework\hpsa_service.InstallLog");
+                DeleteFile(programFilesPath + @"\MellaDor\HP Support Framework\Resources\HPSFTaskbar.dll");
+                DeleteFile(programFilesPath + @"\MellaDor\HP Support Framework\Resources\Install\BCUninstall.txt");
+                DeleteDirectory(programFilesPath + @"\MellaDor\HP Support Framework\");
                 DeleteHKLMRegistryKey(@"Software\" + registryNode + @"MellaDor\HPActiveSupport\HPSF");
                 DeleteCurrentUserRegistryKey(@"Software\MellaDor\HPSF");
                 return 0;
