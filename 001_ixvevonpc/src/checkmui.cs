@@ -207,9 +207,9 @@ namespace ixvevo.npc
                         tmpMui = "sk-SK";
                         break;
                     case "zh":
-                        // This compares the whole tag as read, not the lowercased parts. Any tag
-                        // other than the three lowercase forms listed lands on zh-CN.
-                        switch (tmpMui)
+                        // The whole tag is compared lower-cased. Any tag other than the three
+                        // forms listed lands on zh-CN.
+                        switch (tmpMui.ToLower())
                         {
                             case "zh-cn":
                                 tmpMui = "zh-CN";
@@ -259,7 +259,7 @@ namespace ixvevo.npc
                         tmpMui = "th-TH";
                         break;
                     case "uk":
-                        tmpMui = "uk-UK";
+                        tmpMui = "uk-UA";
                         break;
                     case "et":
                         tmpMui = "et-EE";
