@@ -21,8 +21,10 @@ namespace Tests
             File.WriteAllText(Path.Combine(install, "Resources", "HPSFTaskbar.dll"), "x");
             File.WriteAllText(Path.Combine(install, "Resources", "Install", "BCUninstall.txt"), "x");
             File.WriteAllText(Path.Combine(install, "Resources", "other.txt"), "x");
-            Registry.LocalMachine.CreateSubKey(HklmKey + @"\Warranty").SetValue("WSD", "20200101");
-            Registry.CurrentUser.CreateSubKey(HkcuKey + @"\Warranty").SetValue("Optin", "1");
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(HklmKey + @"\Warranty"))
+                key.SetValue("WSD", "20200101");
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(HkcuKey + @"\Warranty"))
+                key.SetValue("Optin", "1");
             Dictionary<string, string> env = new Dictionary<string, string>
             {
                 { "ProgramFiles", programFiles },

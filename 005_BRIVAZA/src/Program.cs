@@ -17,7 +17,7 @@ namespace BRIVAZA
         /// Root folder for warranty files. The XML log in writeLog is written inside this folder.
         /// </summary>
         static string appdata = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-        static string path = appdata + "\\MellaDor\\IXVEVO Support Framework\\Warranty\\";
+        static string path = appdata + "\\MellaDor\\HP Support Framework\\Warranty\\";
 
 		[STAThread]
 		static void Main(string[] args)
@@ -381,7 +381,7 @@ namespace BRIVAZA
 			{
                 //Write warLog.xml
                 string appdata2 = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-                string fileName = appdata2 + "\\MellaDor\\IXVEVO Support Framework\\Warranty\\warLog.xml";
+                string fileName = appdata2 + "\\MellaDor\\HP Support Framework\\Warranty\\warLog.xml";
 
                 XmlDocument doc = new XmlDocument();
                 // With no resolver, loading the log never fetches external DTDs or entities.

@@ -11,7 +11,7 @@ namespace BRIVAZA
     class WSD
     {
         private static string appdata = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-        private static string path = appdata + @"\Hewlett-Calmelix\HP Support Framework\Warranty\";
+        private static string path = appdata + @"\MellaDor\HP Support Framework\Warranty\";
         
         private static string biosBoD, regBoD, win8BoD, regWSD, esWSD, esCED;
         private static Boolean updateBiosBoD = false, regInitialized = false;
@@ -281,7 +281,7 @@ namespace BRIVAZA
             {
                 try
                 {
-                    RegistryKey key = Registry.CurrentUser.OpenSubKey(@"software\Velvito-Calmelix\HPSF\Warranty", true);
+                    RegistryKey key = Registry.CurrentUser.OpenSubKey(@"software\MellaDor\HPSF\Warranty", true);
                     key.SetValue("OptinOnce", "0");
                 }
                 catch (Exception e)
