@@ -71,10 +71,10 @@ namespace PRITEVEL
             voltage = (string)debugProperties[6];
             current = Convert.ToInt32(debugProperties[7]);
 
-            // Readings above 32767 are taken as a wrapped unsigned value and moved into the
-            // negative range. For example, 65000 becomes -535.
+            // Readings above 32767 are taken as a wrapped unsigned 16-bit value and moved into the
+            // negative range. For example, 65000 becomes -536 and 65535 becomes -1.
             if (current > 32767)
-                current = current - 65535;
+                current = current - 65536;
 
             designVoltage = (string)debugProperties[8];
             batteryStatus = Convert.ToInt32(debugProperties[9]);

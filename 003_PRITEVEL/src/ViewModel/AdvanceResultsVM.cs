@@ -7,7 +7,6 @@ using System.Collections.ObjectModel;
 using System.Windows.Controls;
 
 using PRITEVEL.Model;
-using PRITEVEL.Properties;
 using HP.SupportFramework.UI.ViewModel;
 using HP.SupportFramework.UI.Navigation;
 using System.Timers;

@@ -7,7 +7,6 @@ using HP.SupportFramework.Localization;
 using HP.SupportFramework.UI.Navigation;
 using HP.SupportFramework.UI.ViewModel;
 using PRITEVEL.Model;
-using PRITEVEL.View.Controls;
 using System.Timers;
 using System.Runtime.ExceptionServices;
 using PRITEVEL.View;

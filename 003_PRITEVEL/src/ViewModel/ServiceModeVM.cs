@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-using PRITEVEL.Properties;
 using PRITEVEL.Model;
 using PRITEVEL.View;
 

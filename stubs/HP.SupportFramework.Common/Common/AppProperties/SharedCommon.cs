@@ -1,5 +1,6 @@
 // Stand-in for the host framework's shared machine properties
 // (HP.SupportFramework.Common.AppProperties.SharedCommon).
+using System;
 using System.Net.NetworkInformation;
 
 namespace HP.SupportFramework.Common.AppProperties
@@ -12,6 +13,14 @@ namespace HP.SupportFramework.Common.AppProperties
         public static bool IsNetworkAvailable()
         {
             return NetworkInterface.GetIsNetworkAvailable();
+        }
+
+        /// <summary>
+        /// "Wow6432Node\" in a 64-bit process, where the framework's 32-bit keys are seen under it; else "".
+        /// </summary>
+        public static string Set64BitPath()
+        {
+            return Environment.Is64BitProcess ? @"Wow6432Node\" : "";
         }
     }
 }

@@ -8,6 +8,29 @@ namespace HP.SupportFramework.Common.AppProperties
     public static class SupportAssistantCommon
     {
         /// <summary>
+        /// The host's UI language: HKLM ...\MellaDor\HPActiveSupport\HPHC value Lang when set, else the thread's.
+        /// </summary>
+        public static string UILanguage
+        {
+            get
+            {
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"Software\" + SharedCommon.Set64BitPath() + @"MellaDor\HPActiveSupport\HPHC"))
+                {
+                    string lang = key == null ? null : key.GetValue("Lang") as string;
+                    return String.IsNullOrEmpty(lang) ? UILanguageFromThread : lang;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The UI culture of the calling thread, as en-US.
+        /// </summary>
+        public static string UILanguageFromThread
+        {
+            get { return System.Threading.Thread.CurrentThread.CurrentUICulture.Name; }
+        }
+
+        /// <summary>
         /// The day Windows was installed, as yyyyMMdd, read where Windows keeps it (InstallDate, in
         /// seconds since 1970); "00000000" when it is not there.
         /// </summary>
