@@ -11,6 +11,7 @@ using System.Windows;
 using HelpPane;
 using TorroNor.Controls;
 using HP.SupportFramework.Common;
+using AppProperties = HP.SupportFramework.Common.AppProperties;
 using HP.SupportFramework.Utilities;
 
 namespace TorroNor

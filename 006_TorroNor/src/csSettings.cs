@@ -7,20 +7,11 @@ using System.Windows;
 using System.Windows.Media.Effects;
 using System.Windows.Media.Animation;
 using HP.SupportFramework.Common.AppProperties;
-using HP.SupportFramework.Packaging.Solutions;
-using HP.SupportFramework.ComponentService;
 using TorroNor.Properties;
-using HP.SupportFramework.SolutionFramework;
 using System.Windows.Controls.Primitives;
-using HP.SupportFramework.Common.TaskComponents;
-using HP.SupportFramework.Common.BasicGui;
-using HP.SupportFramework.Navigation;
-using HP.SupportFramework.Navigation.Footer;
 using HP.SupportFramework.Utilities;
 using HP.SupportFramework.HPSFReporting;
-using HP.SupportFramework.Localization.ProductSpecificPhrase;
 using System.Windows.Data;
-using HP.SupportFramework.AssistedSupport;
 using System.Collections;
 using System.Security.Permissions;
 using System.Windows.Controls;
@@ -80,7 +71,7 @@ namespace TorroNor
                 // If the key cannot be opened, the call on it throws, and the catch builds a
                 // default path instead.
                 RegistryKey hpsfKey = Registry.LocalMachine.OpenSubKey(@"Software\" +
-                    SharedCommon.Set64BitPath() + @"Velvito-Calmelix\HPActiveSupport\HPSF\Diags");
+                    SharedCommon.Set64BitPath() + @"MellaDor\HPActiveSupport\HPSF\Diags");
                 return (string)(hpsfKey.GetValue("HPSFPath"));
             }
             catch
@@ -93,7 +84,7 @@ namespace TorroNor
                 {
                     programfilesx86 = System.Environment.GetEnvironmentVariable("ProgramFiles(x86)");
                 }
-                string appsPath = programfilesx86 + @"\Hewlett-Calmelix\HP Support Framework\Resources";
+                string appsPath = programfilesx86 + @"\MellaDor\HP Support Framework\Resources";
                 return appsPath;
             }
         }
@@ -104,7 +95,7 @@ namespace TorroNor
             {
                 // Same registry lookup and fallback as getAppPath.
                 RegistryKey hpsfKey = Registry.LocalMachine.OpenSubKey(@"Software\" +
-                    SharedCommon.Set64BitPath() + @"Velvito-Calmelix\HPActiveSupport\HPSF\Diags");
+                    SharedCommon.Set64BitPath() + @"MellaDor\HPActiveSupport\HPSF\Diags");
                 return (string)(hpsfKey.GetValue("HPSFPath"));
             }
             catch
@@ -115,7 +106,7 @@ namespace TorroNor
                 {
                     programfilesx86 = System.Environment.GetEnvironmentVariable("ProgramFiles(x86)");
                 }
-                string appsPath = programfilesx86 + @"\Hewlett-Calmelix\HP Support Framework\Resources";
+                string appsPath = programfilesx86 + @"\MellaDor\HP Support Framework\Resources";
                 return appsPath;
             }
 
@@ -150,7 +141,7 @@ namespace TorroNor
         public string getHPSFRelease()
         {
             RegistryKey rk = Registry.LocalMachine.OpenSubKey(@"Software\" +
-                SharedCommon.Set64BitPath() + @"Velvito-Calmelix\HPActiveSupport");
+                SharedCommon.Set64BitPath() + @"MellaDor\HPActiveSupport");
             // Returns an empty string when the Version value is missing.
             object v = rk.GetValue("Version", string.Empty);
             return (string)v;
@@ -212,7 +203,7 @@ namespace TorroNor
         {
             try
             {
-                string folder = @"\Hewlett-Calmelix\HP Customer Feedback\HPCF.exe";
+                string folder = @"\MellaDor\HP Customer Feedback\HPCF.exe";
                 string exe = System.Environment.GetEnvironmentVariable("ProgramFiles");
                 string exe64 = System.Environment.GetEnvironmentVariable("ProgramFiles(x86)");
                 // The x86 Program Files folder is checked before the plain one; any exception

@@ -22,5 +22,13 @@ namespace HP.SupportFramework.Common.AppProperties
         {
             return Environment.Is64BitProcess ? @"Wow6432Node\" : "";
         }
+
+        /// <summary>
+        /// Whether Windows itself is 64-bit, whatever this process is.
+        /// </summary>
+        public static bool Is64BitSystem
+        {
+            get { return Environment.Is64BitOperatingSystem; }
+        }
     }
 }

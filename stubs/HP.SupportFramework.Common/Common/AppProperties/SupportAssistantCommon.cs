@@ -23,6 +23,24 @@ namespace HP.SupportFramework.Common.AppProperties
         }
 
         /// <summary>
+        /// The framework's install folder with a trailing separator (HKLM ...\MellaDor\HPActiveSupport
+        /// value Path); throws where the framework is not installed.
+        /// </summary>
+        public static string MainAppPath
+        {
+            get
+            {
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"Software\" + SharedCommon.Set64BitPath() + @"MellaDor\HPActiveSupport"))
+                {
+                    string path = key == null ? null : key.GetValue("Path") as string;
+                    if (String.IsNullOrEmpty(path))
+                        throw new InvalidOperationException("The framework's install folder is not set.");
+                    return path.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()) ? path : path + System.IO.Path.DirectorySeparatorChar;
+                }
+            }
+        }
+
+        /// <summary>
         /// The UI culture of the calling thread, as en-US.
         /// </summary>
         public static string UILanguageFromThread
