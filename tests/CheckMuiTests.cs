@@ -8,8 +8,17 @@ namespace Tests
     /// checkMUI reads the user's nation through the Kernel32 stand-in, which takes it from LC_ALL
     /// or LANG; each test sets the locale before making the checkMUI.
     /// </summary>
-    public class CheckMuiTests
+    public class CheckMuiTests : IDisposable
     {
+        private readonly string lang = Environment.GetEnvironmentVariable("LANG");
+        private readonly string lcAll = Environment.GetEnvironmentVariable("LC_ALL");
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("LANG", lang);
+            Environment.SetEnvironmentVariable("LC_ALL", lcAll);
+        }
+
         private static checkMUI forLocale(string locale)
         {
             Environment.SetEnvironmentVariable("LC_ALL", null);
