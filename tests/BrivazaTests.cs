@@ -168,14 +168,17 @@ namespace Tests
         {
             optIn("Optin");
             string units = Path.Combine(folder, "units.txt");
-            File.WriteAllLines(units, new[] { "CND0001 P1#ABA", "CND0003", "", "CND0002 P2#ABA" });
+            File.WriteAllLines(units, new[] { "CND0001 P1#ABA", "CND0003", "", "CND0002 P2#ABA", "CND0009 P9#ABA" });
             Assert.Equal(0, run("/f \"" + units + "\""));
             List<Dictionary<string, string>> entries = log();
-            Assert.Equal(2, entries.Count);
+            Assert.Equal(3, entries.Count);
             Assert.Equal("CND0001", entries[0]["SerialNumber"]);
             Assert.Equal("20240301", entries[0]["WarrantyStartDate"]);
             Assert.Equal("CND0002", entries[1]["SerialNumber"]);
             Assert.Equal("20100105", entries[1]["WarrantyStartDate"]);
+            Assert.Equal("CND0009", entries[2]["SerialNumber"]);
+            Assert.Equal("2", entries[2]["WarrantyStatus"]);
+            Assert.Equal("", entries[2]["WarrantyEndDate"]);
         }
 
         [Fact]

@@ -24,7 +24,7 @@ namespace BRIVAZA
 		{
 			//Initialize Debug
 			DebugLog.Initialize(@"Software\" + Utilities.set64BitPath() + @"MellaDor\HPSATest\BRIVAZA",
-				Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\" + Application.CompanyName + "\\IXVEVO Support Framework\\Debug", Application.ProductName, false);
+				Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\" + Application.CompanyName + "\\HP Support Framework\\Debug", Application.ProductName, false);
 
 			if (DebugLog.isDebug)
 				DebugLog.debugMessage("============Begin " + Application.ProductName + " v" + Application.ProductVersion.ToString() + "============", DebugLog.IndentType.None);
@@ -55,9 +55,9 @@ namespace BRIVAZA
                 }
                 // This warLog.xml sits one level above the Warranty folder. It is a different file
                 // from the one writeLog appends to.
-                if (File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\MellaDor\\IXVEVO Support Framework\\warLog.xml"))
+                if (File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\MellaDor\\HP Support Framework\\warLog.xml"))
                 {
-                    File.Delete(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\MellaDor\\IXVEVO Support Framework\\warLog.xml");
+                    File.Delete(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\MellaDor\\HP Support Framework\\warLog.xml");
                 }
 			}
 			catch (Exception ex)
@@ -345,6 +345,7 @@ namespace BRIVAZA
         {
             //Warranty End Date
             string expiration = Utilities.getExpiration();
+            WSD.warrantyEndDate = null;
             // Dashes are stripped before storing, so "2015-03-01" becomes "20150301".
             if (expiration != null)
             {
