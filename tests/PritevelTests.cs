@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using PRITEVEL;
 using Xunit;
 
@@ -83,22 +85,31 @@ namespace Tests
             Assert.Equal(-1, settings.getBatteryAge(noDate));
         }
 
-        [Fact]
-        public void ResultsWrittenByTheTestEngineReadBack()
+        /// <summary>
+        /// The engine writes the charge capacity in the number format of the machine, which is
+        /// the one PRITEVEL reads it in: "." or ",".
+        /// </summary>
+        [Theory]
+        [InlineData("en-US")]
+        [InlineData("de-DE")]
+        public void ResultsWrittenByTheTestEngineReadBack(string culture)
         {
             string folder = MonoRun.TempFolder();
             string description = Path.Combine(folder, "batteries.xml");
-            File.WriteAllText(description, "<Batteries><Battery designCapacity='4000' fullChargeCapacity='1800' remainingCapacity='900' cycleCount='610' current='64536' serialNumber='44444 2018/01/02' /><Battery /></Batteries>");
+            File.WriteAllText(description, "<Batteries><Battery designCapacity='4000' fullChargeCapacity='1812' remainingCapacity='900' cycleCount='610' current='64536' serialNumber='44444 2018/01/02' /><Battery /></Batteries>");
             string results = Path.Combine(folder, "Battery.xml");
+            CultureInfo machineCulture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo(culture);
             try
             {
-                Assert.Equal(0, MonoRun.Run(MonoRun.Exe("BatteryTest.exe"), "\"" + results + "\"", new Dictionary<string, string> { { "BATTERYTEST_BATTERIES", description } }));
+                Dictionary<string, string> environment = new Dictionary<string, string> { { "BATTERYTEST_BATTERIES", description }, { "LC_ALL", culture.Replace('-', '_') + ".UTF-8" } };
+                Assert.Equal(0, MonoRun.Run(MonoRun.Exe("BatteryTest.exe"), "\"" + results + "\"", environment));
                 csSettings settings = new csSettings();
                 settings.loadTestResultsXml(results);
 
                 Assert.Equal(2, settings.Results[0].devicesSupported);
-                Assert.Equal(0x70, settings.Results[0].testResultCode); // 45 % of design: very weak
-                Assert.Equal(45.0, settings.Results[0].chargeCapacity);
+                Assert.Equal(0x70, settings.Results[0].testResultCode); // 45.3 % of design: very weak
+                Assert.Equal(45.3, settings.Results[0].chargeCapacity);
                 Assert.Equal(610, settings.Results[0].cycleCount);
                 Assert.Equal(-1000, settings.Results[0].current);
                 Assert.Equal(new DateTime(2018, 1, 2), settings.getBatteryManufactureDate(settings.Results[0]));
@@ -107,6 +118,7 @@ namespace Tests
             }
             finally
             {
+                Thread.CurrentThread.CurrentCulture = machineCulture;
                 Directory.Delete(folder, true);
             }
         }

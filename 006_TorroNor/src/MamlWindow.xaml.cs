@@ -1,5 +1,4 @@
 using System.Windows;
-using System.Xml;
 using TorroNor.Controls;
 
 namespace TorroNor
@@ -18,7 +17,9 @@ namespace TorroNor
             foreach (string item in parameters)
             {
                 if (item.Split('=')[0].ToLower() == "version")
+                {
                     txtVersion.Text = item.Substring(item.IndexOf('=') + 1);
+                }
             }
         }
 
@@ -41,7 +42,9 @@ namespace TorroNor
             {
                 MAMLAccordion entry = element as MAMLAccordion;
                 if (entry != null)
+                {
                     entry.MAMLExpander.IsExpanded = expanded;
+                }
             }
             lnkExpand.Visibility = expanded ? Visibility.Hidden : Visibility.Visible;
             lnkCollapse.Visibility = expanded ? Visibility.Visible : Visibility.Hidden;
@@ -61,7 +64,9 @@ namespace TorroNor
                 previous.parseMAML(-1, this, previous.xmlDoc.DocumentElement);
             }
             if (MamlParser.contentList.Count == 0)
+            {
                 btnBack.Visibility = Visibility.Collapsed;
+            }
         }
     }
 }

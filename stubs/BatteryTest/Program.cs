@@ -63,8 +63,9 @@ namespace BatteryTest
                     value(battery, "current", "0"), value(battery, "designVoltage"), value(battery, "status", "0"), value(battery, "cellVoltage1"),
                     value(battery, "cellVoltage2"), value(battery, "cellVoltage3"), value(battery, "cellVoltage4"), value(battery, "serialNumber"),
                     value(battery, "manufacturer"), value(battery, "ctNumber"));
+                // The charge capacity is written in this machine's number format, the one PRITEVEL reads it in.
                 add(result, "v", i + 1, value(battery, "warrantyType", "1"), value(battery, "calibration", "0"), slots.Count, slots.Count,
-                    "true", acPower ? "true" : "false", "true", "true", capacity.ToString(CultureInfo.InvariantCulture), "false", "false",
+                    "true", acPower ? "true" : "false", "true", "true", capacity.ToString(), "false", "false",
                     (present && number(battery, "remainingCapacity") >= full) ? "true" : "false", "false", acPower ? "true" : "false", "true",
                     value(battery, "designCycleCount", "300"));
             }

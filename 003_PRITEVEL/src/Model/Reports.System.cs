@@ -685,10 +685,10 @@ namespace PRITEVEL.Model
                 string apppath = HCSettings.getAppPath();
 
 
-                // Everything before the marker substring is the solution path. If the marker is
+                // Everything before this program's folder HPBatteryCheck is the solution path. If it is
                 // missing, IndexOf returns -1, Substring throws, and the outer catch ignores the
                 // click.
-                string solutionpath = apppath.Substring(0, apppath.IndexOf("JalvoZa"));
+                string solutionpath = apppath.Substring(0, apppath.IndexOf("HPBatteryCheck"));
                 // Quotes are blanked and then trimmed, so a quoted path such as "\"C:\\App\\"
                 // becomes C:\App\ before "Content" is appended.
                 solutionpath = solutionpath.Replace('"', ' ');
@@ -810,7 +810,7 @@ namespace PRITEVEL.Model
                 string apppath = HCSettings.getAppPath();
 
 
-                string solutionpath = apppath.Substring(0, apppath.IndexOf("JalvoZa"));
+                string solutionpath = apppath.Substring(0, apppath.IndexOf("HPBatteryCheck"));
                 solutionpath = solutionpath.Replace('"', ' ');
                 solutionpath = solutionpath.Trim();
 

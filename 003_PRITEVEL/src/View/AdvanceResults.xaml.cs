@@ -1,4 +1,6 @@
+using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace PRITEVEL.View
 {
@@ -10,6 +12,20 @@ namespace PRITEVEL.View
         public AdvanceResults()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// "Click to copy": a click on one of the battery's values copies its text to the clipboard.
+        /// </summary>
+        private void copyValue(object sender, MouseButtonEventArgs e)
+        {
+            foreach (TextBlock value in ((Panel)sender).Children)
+            {
+                if (value.IsMouseOver)
+                {
+                    Clipboard.SetText(value.Text);
+                }
+            }
         }
     }
 }

@@ -14,7 +14,7 @@ namespace PRITEVEL.ViewModel
 {
     /// <summary>
     /// View model of the check. It runs the battery test engine away from the UI thread, then shows
-    /// the results it wrote; Cancel stops the check and shows the cancelled results.
+    /// the results it wrote and reports them; Cancel stops the check and shows the cancelled results.
     /// </summary>
     class TestingVM : ViewModelBase
     {
@@ -66,6 +66,8 @@ namespace PRITEVEL.ViewModel
             if ((bool)Application.Current.Properties["stopped"])
                 return;
             showResultsView();
+            // A check that ran to its end reports what it found, in the launch context 0.
+            new csSettings().logAndReport(0);
         }
 
         private void CancelCommandHandler(object sender)
