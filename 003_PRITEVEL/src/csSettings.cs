@@ -452,7 +452,7 @@ namespace PRITEVEL
                 }
                 else
                 {
-                    bData.SatId = res.serialNumber.Substring(0, res.serialNumber.IndexOf(" "));
+                    bData.SatId = res.serialNumber.Split(' ')[0];
                 }
                 bData.SerialNumber = res.serialNumber;
                 bData.Status = res.batteryStatus.ToString("X");
@@ -506,7 +506,7 @@ namespace PRITEVEL
                 }
                 else
                 {
-                    intBattConfig.SatId = res.serialNumber.Substring(0, res.serialNumber.IndexOf(" "));
+                    intBattConfig.SatId = res.serialNumber.Split(' ')[0];
                 }
                 intBattConfig.SerialNumber = res.serialNumber;
                 intBattConfig.Status = res.batteryStatus.ToString("X");

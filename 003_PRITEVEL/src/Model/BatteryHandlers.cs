@@ -93,7 +93,7 @@ namespace PRITEVEL.Model
                 //Take the legacy file from Battery 1 if it was tested, else take from Battery 2
                 if (HCSettings.Results[0] != null && HCSettings.Results[0].deviceInstance == 0)
                     resultLegacy = HCSettings.Results[0];
-                else if (HCSettings.Results[1] != null && HCSettings.Results[0].devicesSupported == 2 && HCSettings.Results[1].deviceInstance == 0)
+                else if (HCSettings.Results[1] != null && HCSettings.Results[1].devicesSupported == 2 && HCSettings.Results[1].deviceInstance == 0)
                     resultLegacy = HCSettings.Results[1];
 
                 // resultLegacy can still be null here when neither result has device instance 0.
@@ -120,7 +120,7 @@ namespace PRITEVEL.Model
                         //Take the legacy file from Battery 1 if it was tested, else take from Battery 2
                         if (HCSettings.Results[0] != null && HCSettings.Results[0].deviceInstance == 1)
                             resultLegacy = HCSettings.Results[0];
-                        else if (HCSettings.Results[1] != null && HCSettings.Results[0].devicesSupported == 2 && HCSettings.Results[1].deviceInstance == 1)
+                        else if (HCSettings.Results[1] != null && HCSettings.Results[1].devicesSupported == 2 && HCSettings.Results[1].deviceInstance == 1)
                             resultLegacy = HCSettings.Results[1];
 
                         Battery bettery2 = new Battery(resultLegacy, 2, HCSettings);

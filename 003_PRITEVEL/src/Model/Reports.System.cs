@@ -584,7 +584,7 @@ namespace PRITEVEL.Model
                     }
                     else
                     {
-                        BatteryWarrantyIdDesc = " N/A";
+                        BatteryWarrantyIdDesc += " N/A";
                     }
                     BatteryWarrantyIdVisibility = System.Windows.Visibility.Visible;
                     break;
