@@ -182,6 +182,13 @@ namespace Tests
         }
 
         [Fact]
+        public void GivenUnitWithoutProductNumberWritesNothing()
+        {
+            Assert.Equal(0, run("/s CND0001"));
+            Assert.False(File.Exists(Path.Combine(warranty, "warLog.xml")));
+        }
+
+        [Fact]
         public void FileModeWithAMissingFileWritesNothing()
         {
             Assert.Equal(0, run("/f \"" + Path.Combine(folder, "missing.txt") + "\""));

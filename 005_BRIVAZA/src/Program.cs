@@ -156,7 +156,7 @@ namespace BRIVAZA
 					// first.
 					string[] spArr = spArg.Split(':');
 					string sn = spArr[0];
-					string pn = spArr[1];
+					string pn = spArr.Length > 1 ? spArr[1] : null;
 					setVars(pn, sn);
 				} 
                 else if (args[0].ToLower() == "/u" || args[0].ToLower() == "-u")

@@ -90,9 +90,10 @@ namespace BRIVAZA
                     pNumber = Instance["SystemSKU"].ToString();
                     if (DebugLog.isDebug)
                         DebugLog.debugMessage("product: " + pNumber, DebugLog.IndentType.None);
-                    // Substring(0, 11) throws when SystemFamily is shorter than 11 characters, and
-                    // that ends the process through the catch below.
-                    systemFamily = Instance["SystemFamily"].ToString().Substring(0, 11);
+                    // Only the first 11 characters are kept; a shorter SystemFamily is kept whole.
+                    systemFamily = Instance["SystemFamily"].ToString();
+                    if (systemFamily.Length > 11)
+                        systemFamily = systemFamily.Substring(0, 11);
                     if (DebugLog.isDebug)
                         DebugLog.debugMessage("SystemFamily: " + systemFamily, DebugLog.IndentType.None);
                 }
@@ -316,8 +317,7 @@ namespace BRIVAZA
                     value = outvalue.ToString();
                     if (DebugLog.isDebug)
                         DebugLog.debugMessage("Win8BoD from Common = " + value, DebugLog.IndentType.None);
-                    // A value that fails validation is still returned, but only after being
-                    // logged; the caller has to check it.
+                    // A value that fails validation is logged, and "00000000" is returned instead.
                     if (value != "" && (new HPSFDate().isValidDate(value)))
                         return value;
                 }
@@ -329,7 +329,7 @@ namespace BRIVAZA
                     DebugLog.debugMessage("Exception in getWin8BoD: " + e.Message, DebugLog.IndentType.None);
             }
 
-            return value;
+            return "00000000";
         }
 
         /// <summary>
@@ -490,8 +490,8 @@ namespace BRIVAZA
                 {
                     // An empty value name writes the key's default value; callers use ("", "")
                     // just to make sure the key exists.
-                    RegistryKey HPSFkey = Registry.LocalMachine.CreateSubKey(getHPActiveSupportRegPath() + @"\HPSF\Warranty" + serialRegKey);
-                    HPSFkey.SetValue(value, text);
+                    using (RegistryKey HPSFkey = Registry.LocalMachine.CreateSubKey(getHPActiveSupportRegPath() + @"\HPSF\Warranty" + serialRegKey))
+                        HPSFkey.SetValue(value, text);
                 }
                 catch (Exception e)
                 {
@@ -556,10 +556,10 @@ namespace BRIVAZA
         {
             try
             {
-                RegistryKey tempKey = Registry.LocalMachine.OpenSubKey(key, true);
                 // A missing key or value throws on the null and is reported as null. The key is
                 // opened writable, so read-only access also yields null.
-                return tempKey.GetValue(value).ToString();
+                using (RegistryKey tempKey = Registry.LocalMachine.OpenSubKey(key, true))
+                    return tempKey.GetValue(value).ToString();
 
             }
             catch
@@ -609,8 +609,8 @@ namespace BRIVAZA
         {
             try
             {
-                RegistryKey tempKey = Registry.LocalMachine.CreateSubKey(subkey, RegistryKeyPermissionCheck.ReadWriteSubTree);
-                tempKey.SetValue(key, value);
+                using (RegistryKey tempKey = Registry.LocalMachine.CreateSubKey(subkey, RegistryKeyPermissionCheck.ReadWriteSubTree))
+                    tempKey.SetValue(key, value);
             }
             catch { };
         }

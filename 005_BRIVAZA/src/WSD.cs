@@ -35,8 +35,7 @@ namespace BRIVAZA
             {
                 // The named mutex is shared by every process on the machine, so only one process
                 // at a time can work through the BoD and WSD registry and firmware writes.
-                // ReleaseMutex is not reached when an exception is thrown, and the catch below
-                // does not release it.
+                // When an exception is thrown, the catch below releases it.
                 mut.WaitOne();
                 if(DebugLog.isDebug) DebugLog.debugMessage("Process: " + Process.GetCurrentProcess().Id.ToString() + " has entered the mutex.", DebugLog.IndentType.None);
                 
@@ -94,7 +93,7 @@ namespace BRIVAZA
                         // The stored entitlement WSD and CED are reloaded so that the comparison
                         // in step 4 has values to work with.
                         esWSD = Utilities.entitlementDate();
-                        setRegCED(Utilities.entitlementCED());
+                        esCED = Utilities.entitlementCED();
                     }
                 }
                 //step 4: check flags - should we sync regWSD and esWSD?
@@ -156,6 +155,7 @@ namespace BRIVAZA
             catch (Exception e)
             {
                 if (DebugLog.isDebug) DebugLog.debugMessage("Run: " + e.Message + "\r\n" + e.StackTrace, DebugLog.IndentType.None);
+                mut.ReleaseMutex();
             }
         }
 
@@ -281,8 +281,8 @@ namespace BRIVAZA
             {
                 try
                 {
-                    RegistryKey key = Registry.CurrentUser.OpenSubKey(@"software\MellaDor\HPSF\Warranty", true);
-                    key.SetValue("OptinOnce", "0");
+                    using (RegistryKey key = Registry.CurrentUser.OpenSubKey(@"software\MellaDor\HPSF\Warranty", true))
+                        key.SetValue("OptinOnce", "0");
                 }
                 catch (Exception e)
                 {
