@@ -62,8 +62,8 @@ namespace Tests
             Assert.Equal("", mui.GetISO2LetterCode());
             Assert.Equal("", mui.GetNationCode());
             Assert.Equal("", mui.GetLangCountryCode());
-            // The empty tag makes Substring throw; the catch leaves the tag as read.
-            Assert.Equal("", mui.GetMUILocale());
+            // With no tag the UI locale is the default, en-US.
+            Assert.Equal("en-US", mui.GetMUILocale());
         }
     }
 }

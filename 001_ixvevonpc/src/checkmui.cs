@@ -90,7 +90,8 @@ namespace ixvevo.npc
         }
         public string GetISO2LetterCode()
         {
-            GetGeoInfo((int)gId, GEO_ISO2, geoData, 64, System.Globalization.CultureInfo.CurrentUICulture.LCID);
+            if (GetGeoInfo((int)gId, GEO_ISO2, geoData, 64, System.Globalization.CultureInfo.CurrentUICulture.LCID) == 0)
+                return "";
 
             var tmpISO2 = geoData.ToString();
 
@@ -98,7 +99,8 @@ namespace ixvevo.npc
         }
         public string GetLangCountryCode()
         {
-            GetGeoInfo((int) gId, GEO_RFC1766, geoData, 64, System.Globalization.CultureInfo.CurrentUICulture.LCID);
+            if (GetGeoInfo((int) gId, GEO_RFC1766, geoData, 64, System.Globalization.CultureInfo.CurrentUICulture.LCID) == 0)
+                return "";
 
             // Unlike the other getters, this one trims and lowercases the tag, e.g. "en-US"
             // becomes "en-us".
@@ -113,13 +115,14 @@ namespace ixvevo.npc
 
             try
             {
-                GetGeoInfo((int) gId, GEO_RFC1766, geoData, 64, System.Globalization.CultureInfo.CurrentUICulture.LCID);
+                if (GetGeoInfo((int) gId, GEO_RFC1766, geoData, 64, System.Globalization.CultureInfo.CurrentUICulture.LCID) == 0)
+                    return tmpMui;
 
                 tmpMui = geoData.ToString();
 
                 // The code assumes a tag of the form ll-cc, with characters 0-1 the language and
                 // 3-4 the country, e.g. "pt-BR" gives "pt" and "br". A tag shorter than five
-                // characters makes Substring throw, and the catch swallows it.
+                // characters makes Substring throw, and the catch falls back to en-US.
                 var tmpLangCode = tmpMui.Substring(0, 2).ToLower();
                 var tmpCCode = tmpMui.Substring(3, 2).ToLower();
 
@@ -272,14 +275,15 @@ namespace ixvevo.npc
             }
             catch (Exception ex)
             {
-
+                tmpMui = "en-US";
             }
 
             return tmpMui;
         }
         public string GetISO3LetterCode()
         {
-            GetGeoInfo((int)gId, GEO_ISO3, geoData, 64, System.Globalization.CultureInfo.CurrentUICulture.LCID);
+            if (GetGeoInfo((int)gId, GEO_ISO3, geoData, 64, System.Globalization.CultureInfo.CurrentUICulture.LCID) == 0)
+                return "";
 
             var tmpISO3 = geoData.ToString();
 
@@ -288,7 +292,8 @@ namespace ixvevo.npc
         public string GetOfficialCountry()
         {
             // The langid of the current UI culture selects the language of the returned name.
-            GetGeoInfo((int)gId, GEO_OFFICIALNAME, geoData, 64, System.Globalization.CultureInfo.CurrentUICulture.LCID);
+            if (GetGeoInfo((int)gId, GEO_OFFICIALNAME, geoData, 64, System.Globalization.CultureInfo.CurrentUICulture.LCID) == 0)
+                return "";
 
             var tmpOfficialCountry = geoData.ToString();
 
@@ -296,7 +301,8 @@ namespace ixvevo.npc
         }
         public string GetFriendlyCountry()
         {
-            GetGeoInfo((int)gId, GEO_FRIENDLYNAME, geoData, 64, System.Globalization.CultureInfo.CurrentUICulture.LCID);
+            if (GetGeoInfo((int)gId, GEO_FRIENDLYNAME, geoData, 64, System.Globalization.CultureInfo.CurrentUICulture.LCID) == 0)
+                return "";
 
             var tmpFriendlyCountry = geoData.ToString();
 
@@ -304,7 +310,8 @@ namespace ixvevo.npc
         }
         public string GetNationCode()
         {
-            GetGeoInfo((int)gId, GEO_NATION, geoData, 64, System.Globalization.CultureInfo.CurrentUICulture.LCID);
+            if (GetGeoInfo((int)gId, GEO_NATION, geoData, 64, System.Globalization.CultureInfo.CurrentUICulture.LCID) == 0)
+                return "";
 
             var tmpCode = geoData.ToString();
 
