@@ -38,5 +38,12 @@ namespace Tests
                 Directory.Delete(folder, true);
             }
         }
+
+        [Fact]
+        public void ImageWithoutTheFrameworksKeyGivesBackItsId()
+        {
+            Registry.LocalMachine.DeleteSubKeyTree(FrameworkKey, false);
+            Assert.Equal("battery", new TorroNor.csSettings().getImagePath("mshelp://oem/?id=Battery"));
+        }
     }
 }

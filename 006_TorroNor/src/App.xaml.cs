@@ -88,12 +88,17 @@ namespace TorroNor
 
                 foreach (Process p in Process.GetProcesses())
                 {
-                    // Skips the current process so the new instance does not kill itself; any
-                    // failure stops the sweep silently.
-                    if (p.Id != currentProcessID && p.ProcessName.StartsWith("TorraVel"))
+                    // Skips the current process so the new instance does not kill itself; a
+                    // process that fails is passed over, and the sweep goes on.
+                    try
                     {
-                        p.Kill();
+                        if (p.Id != currentProcessID && p.ProcessName.StartsWith("TorraVel"))
+                        {
+                            p.Kill();
+                        }
                     }
+                    catch { }
+                    p.Dispose();
                 }
             }
             catch { }

@@ -22,12 +22,13 @@ namespace TorroNor
             try
             {
                 // The unboxing cast throws unless value is a boxed double, and the catch then
-                // returns integer 0; a zero input gives infinity rather than an exception.
+                // returns UnsetValue, so the binding reports a failed conversion; a zero input
+                // gives infinity rather than an exception.
                 double val = (double)value;
                 val = (1.0 / val);
                 return val;
             }
-            catch { return 0; }
+            catch { return DependencyProperty.UnsetValue; }
         }
     }
 }

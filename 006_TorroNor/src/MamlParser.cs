@@ -432,6 +432,7 @@ namespace TorroNor
 
             if (nodeName == "faqEntry")
             {
+                expand = false;
                 if (currentNode.Attributes.Item(0) != null)
                 {
                     if (currentNode.Attributes.Item(0).Name.ToLower() == "expandcollapse")
@@ -610,7 +611,7 @@ namespace TorroNor
                     if (data.ParentNode.Name == "procedural" || data.ParentNode.Name == "faq" || data.ParentNode.Name == "tutorial")
                     {
                         bool argFound = false;
-                        if (data.InnerXml.Contains("param"))
+                        if (data.InnerXml.StartsWith("<param"))
                         {
                             string text = data.InnerXml.Split(' ')[0];
                             int paramIndex = text.Length - 7;
@@ -631,7 +632,7 @@ namespace TorroNor
                         }
                         if (argFound == false)
                         {
-                            mw.ucAppName.Text = trim(data.InnerXml);
+                            mw.ucAppName.Text = trim(data.InnerText);
                         }
                     }
                     else if (data.ParentNode.Name == "table")
@@ -647,7 +648,7 @@ namespace TorroNor
                         currentTableColumn++;
 
                         StackPanel wrapper = new StackPanel();
-                        wrapper.Children.Add(getTitleControl(trim(data.InnerXml)));
+                        wrapper.Children.Add(getTitleControl(trim(data.InnerText)));
                         wrapper.HorizontalAlignment = HorizontalAlignment.Center;
                         Grid.SetColumn(wrapper, currentTableColumn);
                         Grid.SetRow(wrapper, currentTableRow);
@@ -657,7 +658,7 @@ namespace TorroNor
                     else
                     {
                         string text = "";
-                        if (data.InnerXml.Contains("param"))
+                        if (data.InnerXml.StartsWith("<param"))
                         {
                             
                             string text2 = data.InnerXml.Split(' ')[0];
@@ -677,7 +678,7 @@ namespace TorroNor
                         }  
                         if(text == "")
                         {
-                            text = trim(data.InnerXml);
+                            text = trim(data.InnerText);
                         }
                         if (text != null && text != "")
                         {
@@ -1087,9 +1088,8 @@ namespace TorroNor
             {
                 if (text.ToLower().Contains("%"+key.ToLower()+"%"))
                 {
-                    text = text.Replace("%", "");
-                    int indexOf = text.ToLower().IndexOf(key.ToLower());
-                    text = text.Substring(0, indexOf) + variables[key] + text.Substring(indexOf + key.Length);
+                    int indexOf = text.ToLower().IndexOf("%" + key.ToLower() + "%");
+                    text = text.Substring(0, indexOf) + variables[key] + text.Substring(indexOf + key.Length + 2);
                 }
             }
             return text;

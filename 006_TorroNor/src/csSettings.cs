@@ -70,9 +70,9 @@ namespace TorroNor
             {
                 // If the key cannot be opened, the call on it throws, and the catch builds a
                 // default path instead.
-                RegistryKey hpsfKey = Registry.LocalMachine.OpenSubKey(@"Software\" +
-                    SharedCommon.Set64BitPath() + @"MellaDor\HPActiveSupport\HPSF\Diags");
-                return (string)(hpsfKey.GetValue("HPSFPath"));
+                using (RegistryKey hpsfKey = Registry.LocalMachine.OpenSubKey(@"Software\" +
+                    SharedCommon.Set64BitPath() + @"MellaDor\HPActiveSupport\HPSF\Diags"))
+                    return (string)(hpsfKey.GetValue("HPSFPath"));
             }
             catch
             {
@@ -94,9 +94,9 @@ namespace TorroNor
             try
             {
                 // Same registry lookup and fallback as getAppPath.
-                RegistryKey hpsfKey = Registry.LocalMachine.OpenSubKey(@"Software\" +
-                    SharedCommon.Set64BitPath() + @"MellaDor\HPActiveSupport\HPSF\Diags");
-                return (string)(hpsfKey.GetValue("HPSFPath"));
+                using (RegistryKey hpsfKey = Registry.LocalMachine.OpenSubKey(@"Software\" +
+                    SharedCommon.Set64BitPath() + @"MellaDor\HPActiveSupport\HPSF\Diags"))
+                    return (string)(hpsfKey.GetValue("HPSFPath"));
             }
             catch
             {
@@ -140,19 +140,22 @@ namespace TorroNor
 
         public string getHPSFRelease()
         {
-            RegistryKey rk = Registry.LocalMachine.OpenSubKey(@"Software\" +
-                SharedCommon.Set64BitPath() + @"MellaDor\HPActiveSupport");
-            // Returns an empty string when the Version value is missing.
-            object v = rk.GetValue("Version", string.Empty);
-            return (string)v;
+            using (RegistryKey rk = Registry.LocalMachine.OpenSubKey(@"Software\" +
+                SharedCommon.Set64BitPath() + @"MellaDor\HPActiveSupport"))
+            {
+                // Returns an empty string when the key or the Version value is missing.
+                object v = rk == null ? string.Empty : rk.GetValue("Version", string.Empty);
+                return (string)v;
+            }
         }
         public string getImagePath(string sImage)
         {
             sImage = sImage.ToLower().Replace("mshelp://oem/?id=", "");
             string ver = getHPSFRelease();
-            // A textual comparison of version strings; an empty version sorts before "7.0", so
-            // that path is skipped.
-            if (string.Compare(ver, "7.0") >= 0)
+            // Versions are compared by number; an empty version is no version, so that path is
+            // skipped.
+            Version version;
+            if (Version.TryParse(ver, out version) && version >= new Version(7, 0))
             {
                 string v7imgpath = getImagePath7(sImage);
                 // getImagePath7 returns its input unchanged when nothing is found, so a different
