@@ -663,7 +663,7 @@ namespace PRITEVEL
             DateTime currentDate = Convert.ToDateTime(DateTime.Now, new CultureInfo("en-US"));
             if (mfgDate.CompareTo(new DateTime(1, 1, 1, provider.Calendar)) == 0)
                 return false;
-            if (currentDate.AddDays(-730).CompareTo(mfgDate) <= 0 && res.cycleCount <= WEAK_MUTLI_BATTERY && res.chargeCapacity > 80)
+            if (currentDate.AddDays(-730).CompareTo(mfgDate) <= 0 && res.cycleCount <= 50 && res.chargeCapacity > 80)
                 return true;
             return false;
         }

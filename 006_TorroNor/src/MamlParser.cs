@@ -652,7 +652,7 @@ namespace TorroNor
                         wrapper.HorizontalAlignment = HorizontalAlignment.Center;
                         Grid.SetColumn(wrapper, currentTableColumn);
                         Grid.SetRow(wrapper, currentTableRow);
-                        Grid.SetColumnSpan(wrapper, NAVIGATIONLINKID);
+                        Grid.SetColumnSpan(wrapper, 10);
                         currentTable.MAMLGrid.Children.Add(wrapper);
                     }
                     else
