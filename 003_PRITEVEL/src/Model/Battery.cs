@@ -394,13 +394,13 @@ namespace PRITEVEL.Model
                 // Any exception while building the view is reported as code 0x94. The code is also
                 // written back into the shared result, so later handlers that read Results see the
                 // error code rather than the original one.
-                failresult = 0x94;
+                failresult = csSettings.BATTERY_UI_FAIL;
                 batteryresultview = "unknown";
                 BatteryStatusText = HCSettings.getResourceTranslation("COMMON_Unknown");
                 BatteryDescText = HCSettings.getResourceTranslation("strMsgError");
                 if (res != null)
                 {
-                    res.testResultCode = 0x94;
+                    res.testResultCode = csSettings.BATTERY_UI_FAIL;
                 }
                 // advancedMode may not be set yet if the exception came before it was read. In
                 // that case the hex suffix is left off.

@@ -209,7 +209,7 @@ namespace PRITEVEL.Model
                     if (result != null)
                     {
                         // Codes below 96, or from 112 up to 127, count as still chargeable.
-                        if (result.testResultCode < 96 || (result.testResultCode >= 112 && result.testResultCode < 128))
+                        if (result.testResultCode < csSettings.NO_BATTERY || (result.testResultCode >= csSettings.VERY_WEAK && result.testResultCode < 128))
                         {
                             chargeVisible_1 = true;
                         }
@@ -218,7 +218,7 @@ namespace PRITEVEL.Model
                     result = HCSettings.Results[1];
                     if (result != null)
                     {
-                        if (result.testResultCode < 96 || (result.testResultCode >= 112 && result.testResultCode < 128))
+                        if (result.testResultCode < csSettings.NO_BATTERY || (result.testResultCode >= csSettings.VERY_WEAK && result.testResultCode < 128))
                         {
                             chargeVisible_2 = true;
                         }
