@@ -26,12 +26,12 @@ namespace PRITEVEL
         internal const int OK_DEEP_DISCHARGE = 4;
         internal const int CALIBRATE = 32;
         internal const int CALIBRATE_NO_AC = 33;
-        internal const int CALIBRATE_MUTLI_BATTERY = 34;
+        internal const int CALIBRATE_MULTI_BATTERY = 34;
         internal const int CALIBRATE_TEMP = 35;
         internal const int CALIBRATE_DEEP_DISCHARGE = 36;
         internal const int WEAK = 48;
         internal const int WEAK_NO_AC = 49;
-        internal const int WEAK_MUTLI_BATTERY = 50;
+        internal const int WEAK_MULTI_BATTERY = 50;
         internal const int WEAK_TEMP = 51;
         internal const int WEAK_DEEP_DISCHARGE = 52;
         internal const int BAD_CELL = 64;
@@ -44,7 +44,7 @@ namespace PRITEVEL
         internal const int CORRUPT_CAPACITY = 71;
         internal const int VERY_WEAK = 112;
         internal const int VERY_WEAK_NO_AC = 113;
-        internal const int VERY_WEAK_MUTLI_BATTERY = 114;
+        internal const int VERY_WEAK_MULTI_BATTERY = 114;
         internal const int VERY_WEAK_TEMP = 115;
         internal const int VERY_WEAK_DEEP_DISCHARGE = 116;
         internal const int NO_BATTERY = 96;
@@ -559,14 +559,14 @@ namespace PRITEVEL
         {
             try
             {
-                string subKey = "\\MellaDor\\HP Customer Feedback\\HPCF.exe";
+                string subPath = "\\MellaDor\\HP Customer Feedback\\HPCF.exe";
                 string x86path = System.Environment.GetEnvironmentVariable("ProgramFiles");
                 string path64 = System.Environment.GetEnvironmentVariable("ProgramFiles(x86)");
-                if (File.Exists(path64 + subKey))
+                if (File.Exists(path64 + subPath))
                 {
                     return true;
                 }
-                if (File.Exists(x86path + subKey))
+                if (File.Exists(x86path + subPath))
                 {
                     return true;
                 }
@@ -702,10 +702,10 @@ namespace PRITEVEL
         {
             try
             {
-                int typeBattage = res.warrantyType;
+                int warrantyType = res.warrantyType;
                 int length = 0;
 
-                switch (typeBattage)
+                switch (warrantyType)
                 {
                     case 0:
                         length = 6;
@@ -745,10 +745,10 @@ namespace PRITEVEL
                 HPWarranty warranty = new HPWarranty();
                 DateTime sysWSD = warranty.getSystemWSD();
                 DateTime batteryMfgDate = getBatteryManufactureDate(res);
-                bool systemwarrantyexpired = GetSystemWarrantyEndDate() != new DateTime(1, 1, 1) ? true : false;
+                bool hasSystemWarrantyEndDate = GetSystemWarrantyEndDate() != new DateTime(1, 1, 1);
                 if (sysWSD > batteryMfgDate)
                 {
-                    if (systemwarrantyexpired)
+                    if (hasSystemWarrantyEndDate)
                     {
                         int SysWarrantyPeriod = GetSystemWarranty();
                         int SysAge = GetSystemAge();
@@ -773,10 +773,10 @@ namespace PRITEVEL
         {
             try
             {
-                int typeBattage = res.warrantyType;
-                if (typeBattage == 0)
+                int warrantyType = res.warrantyType;
+                if (warrantyType == 0)
                     return 183;
-                return typeBattage * 365;
+                return warrantyType * 365;
             }
             catch
             {
@@ -806,8 +806,8 @@ namespace PRITEVEL
         {
             try
             {
-                string windir = System.Environment.GetEnvironmentVariable("localappdata");
-                string xmlpath = windir + "\\MellaDor\\Hp Support Framework\\Warranty\\entitlement.xml";
+                string localAppData = System.Environment.GetEnvironmentVariable("localappdata");
+                string xmlpath = localAppData + "\\MellaDor\\Hp Support Framework\\Warranty\\entitlement.xml";
                 if (File.Exists(xmlpath))
                 {
                     XmlDocument doc = new XmlDocument();
@@ -1339,7 +1339,7 @@ namespace PRITEVEL
 
                 case CALIBRATE:
                 case CALIBRATE_NO_AC:
-                case CALIBRATE_MUTLI_BATTERY:
+                case CALIBRATE_MULTI_BATTERY:
                 case CALIBRATE_TEMP:
                 case CALIBRATE_DEEP_DISCHARGE:
                     returnVal = 0x6147;
@@ -1347,7 +1347,7 @@ namespace PRITEVEL
 
                 case WEAK:
                 case WEAK_NO_AC:
-                case WEAK_MUTLI_BATTERY:
+                case WEAK_MULTI_BATTERY:
                 case WEAK_TEMP:
                 case WEAK_DEEP_DISCHARGE:
                     returnVal = 0x6144;
@@ -1383,7 +1383,7 @@ namespace PRITEVEL
 
                 case VERY_WEAK:
                 case VERY_WEAK_NO_AC:
-                case VERY_WEAK_MUTLI_BATTERY:
+                case VERY_WEAK_MULTI_BATTERY:
                 case VERY_WEAK_TEMP:
                 case VERY_WEAK_DEEP_DISCHARGE:
                     returnVal = 0x6152;
@@ -1411,7 +1411,7 @@ namespace PRITEVEL
 
                 case VERY_WEAK:
                 case VERY_WEAK_NO_AC:
-                case VERY_WEAK_MUTLI_BATTERY:
+                case VERY_WEAK_MULTI_BATTERY:
                 case VERY_WEAK_TEMP:
                 case VERY_WEAK_DEEP_DISCHARGE:
                     if (inWarranty(res) == true)
@@ -1437,14 +1437,14 @@ namespace PRITEVEL
 
                 case CALIBRATE:
                 case CALIBRATE_NO_AC:
-                case CALIBRATE_MUTLI_BATTERY:
+                case CALIBRATE_MULTI_BATTERY:
                 case CALIBRATE_TEMP:
                 case CALIBRATE_DEEP_DISCHARGE:
                     return getResourceTranslation("strMsgCalibrate");
 
                 case WEAK:
                 case WEAK_NO_AC:
-                case WEAK_MUTLI_BATTERY:
+                case WEAK_MULTI_BATTERY:
                 case WEAK_TEMP:
                 case WEAK_DEEP_DISCHARGE:
                     if (inWarranty(res) == true)

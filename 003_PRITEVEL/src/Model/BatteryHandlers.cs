@@ -123,9 +123,9 @@ namespace PRITEVEL.Model
                         else if (HCSettings.Results[1] != null && HCSettings.Results[1].devicesSupported == 2 && HCSettings.Results[1].deviceInstance == 1)
                             resultLegacy = HCSettings.Results[1];
 
-                        Battery bettery2 = new Battery(resultLegacy, 2, HCSettings);
-                        if (bettery2 != null)
-                            batteryList.Add(bettery2);
+                        Battery battery2 = new Battery(resultLegacy, 2, HCSettings);
+                        if (battery2 != null)
+                            batteryList.Add(battery2);
                     }
                 }
                 catch { }
