@@ -29,7 +29,7 @@ namespace TorroNor
                 Show();
                 OnSizeLocationChanged();
             }
-            else owner.IsVisibleChanged += (param0, param1) =>
+            else owner.IsVisibleChanged += (sender, e) =>
             {
                 if (owner.IsVisible)
                 {

@@ -614,8 +614,8 @@ namespace TorroNor
                         if (data.InnerXml.StartsWith("<param"))
                         {
                             string text = data.InnerXml.Split(' ')[0];
-                            int paramIndex = text.Length - 7;
-                            string param = text.Substring(7, paramIndex);
+                            int paramLength = text.Length - 7;
+                            string param = text.Substring(7, paramLength);
 
                             if (mamlArgs.Length > 0)
                             {
@@ -662,8 +662,8 @@ namespace TorroNor
                         {
                             
                             string text2 = data.InnerXml.Split(' ')[0];
-                            int paramIndex = text2.Length - 7;
-                            string param = text2.Substring(7, paramIndex);
+                            int paramLength = text2.Length - 7;
+                            string param = text2.Substring(7, paramLength);
                             if (mamlArgs.Length > 0)
                             {
                                 foreach (string item in mamlArgs)
@@ -883,8 +883,8 @@ namespace TorroNor
                     }
                     if (node.Name.Contains("param") == true)
                     {
-                        int paramIndex = node.Name.Length - 6;
-                        string param = node.Name.Substring(6, paramIndex);
+                        int paramLength = node.Name.Length - 6;
+                        string param = node.Name.Substring(6, paramLength);
                         if (mamlArgs.Length > 0)
                         {
                             foreach (string item in mamlArgs)

@@ -206,16 +206,16 @@ namespace TorroNor
         {
             try
             {
-                string folder = @"\MellaDor\HP Customer Feedback\HPCF.exe";
-                string exe = System.Environment.GetEnvironmentVariable("ProgramFiles");
-                string exe64 = System.Environment.GetEnvironmentVariable("ProgramFiles(x86)");
+                string subPath = @"\MellaDor\HP Customer Feedback\HPCF.exe";
+                string x86path = System.Environment.GetEnvironmentVariable("ProgramFiles");
+                string path64 = System.Environment.GetEnvironmentVariable("ProgramFiles(x86)");
                 // The x86 Program Files folder is checked before the plain one; any exception
                 // counts as not available.
-                if (File.Exists(exe64 + folder))
+                if (File.Exists(path64 + subPath))
                 {
                     return true;
                 }
-                else if (File.Exists(exe + folder))
+                else if (File.Exists(x86path + subPath))
                 {
                     return true;
                 }
