@@ -28,7 +28,7 @@ namespace ixvevo.npc
         public const string InterfaceId = "312400af-93e2-477d-b137-03c7fa4ffbad";
         public const string EventsId = "aaa2fed2-d40c-4e90-9775-4130564808dc";
 
-        private long gId;
+        private int gId;
         /// <summary>
         /// One buffer is shared by every getter, and each call overwrites it. Calls on one instance
         /// must not overlap. Its capacity of 64 must stay in step with the cchData of 64 passed in
@@ -90,23 +90,19 @@ namespace ixvevo.npc
         }
         public string GetISO2LetterCode()
         {
-            if (GetGeoInfo((int)gId, GEO_ISO2, geoData, 64, System.Globalization.CultureInfo.CurrentUICulture.LCID) == 0)
+            if (GetGeoInfo(gId, GEO_ISO2, geoData, 64, System.Globalization.CultureInfo.CurrentUICulture.LCID) == 0)
                 return "";
 
-            var tmpISO2 = geoData.ToString();
-
-            return tmpISO2;
+            return geoData.ToString();
         }
         public string GetLangCountryCode()
         {
-            if (GetGeoInfo((int) gId, GEO_RFC1766, geoData, 64, System.Globalization.CultureInfo.CurrentUICulture.LCID) == 0)
+            if (GetGeoInfo(gId, GEO_RFC1766, geoData, 64, System.Globalization.CultureInfo.CurrentUICulture.LCID) == 0)
                 return "";
 
             // Unlike the other getters, this one trims and lowercases the tag, e.g. "en-US"
             // becomes "en-us".
-            var tmpISO = geoData.ToString().Trim().ToLower();
-
-            return tmpISO;
+            return geoData.ToString().Trim().ToLower();
         }
         public string GetMUILocale()
         {
@@ -115,7 +111,7 @@ namespace ixvevo.npc
 
             try
             {
-                if (GetGeoInfo((int) gId, GEO_RFC1766, geoData, 64, System.Globalization.CultureInfo.CurrentUICulture.LCID) == 0)
+                if (GetGeoInfo(gId, GEO_RFC1766, geoData, 64, System.Globalization.CultureInfo.CurrentUICulture.LCID) == 0)
                     return tmpMui;
 
                 tmpMui = geoData.ToString();
@@ -282,40 +278,32 @@ namespace ixvevo.npc
         }
         public string GetISO3LetterCode()
         {
-            if (GetGeoInfo((int)gId, GEO_ISO3, geoData, 64, System.Globalization.CultureInfo.CurrentUICulture.LCID) == 0)
+            if (GetGeoInfo(gId, GEO_ISO3, geoData, 64, System.Globalization.CultureInfo.CurrentUICulture.LCID) == 0)
                 return "";
 
-            var tmpISO3 = geoData.ToString();
-
-            return tmpISO3;
+            return geoData.ToString();
         }
         public string GetOfficialCountry()
         {
             // The langid of the current UI culture selects the language of the returned name.
-            if (GetGeoInfo((int)gId, GEO_OFFICIALNAME, geoData, 64, System.Globalization.CultureInfo.CurrentUICulture.LCID) == 0)
+            if (GetGeoInfo(gId, GEO_OFFICIALNAME, geoData, 64, System.Globalization.CultureInfo.CurrentUICulture.LCID) == 0)
                 return "";
 
-            var tmpOfficialCountry = geoData.ToString();
-
-            return tmpOfficialCountry;
+            return geoData.ToString();
         }
         public string GetFriendlyCountry()
         {
-            if (GetGeoInfo((int)gId, GEO_FRIENDLYNAME, geoData, 64, System.Globalization.CultureInfo.CurrentUICulture.LCID) == 0)
+            if (GetGeoInfo(gId, GEO_FRIENDLYNAME, geoData, 64, System.Globalization.CultureInfo.CurrentUICulture.LCID) == 0)
                 return "";
 
-            var tmpFriendlyCountry = geoData.ToString();
-
-            return tmpFriendlyCountry;
+            return geoData.ToString();
         }
         public string GetNationCode()
         {
-            if (GetGeoInfo((int)gId, GEO_NATION, geoData, 64, System.Globalization.CultureInfo.CurrentUICulture.LCID) == 0)
+            if (GetGeoInfo(gId, GEO_NATION, geoData, 64, System.Globalization.CultureInfo.CurrentUICulture.LCID) == 0)
                 return "";
 
-            var tmpCode = geoData.ToString();
-
-            return tmpCode;
+            return geoData.ToString();
         }
     }
 }

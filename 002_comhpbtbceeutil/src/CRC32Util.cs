@@ -60,7 +60,7 @@ namespace com.hp.btb.cee.util
             }
 
             // The final inversion undoes the all-ones start value; empty input therefore gives 0.
-            return ui_crc32 = ~ui_crc32;
+            return ~ui_crc32;
         }
 
 
@@ -79,7 +79,7 @@ namespace com.hp.btb.cee.util
                 CalcCrc32((Byte)_str_buff[i], ref ui_crc32);
             }
             
-            return ui_crc32 = ~ui_crc32;
+            return ~ui_crc32;
         }
 
 
@@ -96,7 +96,7 @@ namespace com.hp.btb.cee.util
                 CalcCrc32(_buffer[i], ref ui_crc32);
             }
             
-            return ui_crc32 = ~ui_crc32;
+            return ~ui_crc32;
         }
 
 
