@@ -27,7 +27,7 @@ namespace BRIVAZA
 				Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\" + Application.CompanyName + "\\HP Support Framework\\Debug", Application.ProductName, false);
 
 			if (DebugLog.isDebug)
-				DebugLog.debugMessage("============Begin " + Application.ProductName + " v" + Application.ProductVersion.ToString() + "============", DebugLog.IndentType.None);
+				DebugLog.debugMessage("============Begin " + Application.ProductName + " v" + Application.ProductVersion + "============", DebugLog.IndentType.None);
             
 			//Create Warranty Folder
 			try

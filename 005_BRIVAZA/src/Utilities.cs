@@ -522,7 +522,7 @@ namespace BRIVAZA
             // A null interface from the loader means ASL is absent; the check is repeated on every
             // write.
             object _interface = DynamicInvoke.Invoke(HPSupportFrameworkServiceManagerDll, ServiceInterfaceClass, null, null, null, true);
-            return _interface == null ? false : true;
+            return _interface != null;
         }
 
         /// <summary>
@@ -843,9 +843,7 @@ namespace BRIVAZA
 
         public static bool isValidDate(string text)
         {
-            HPSFDate dUtils = new HPSFDate();
-            bool returnValue = dUtils.isValidDate(text);
-            return returnValue;
+            return new HPSFDate().isValidDate(text);
         }
 
 
@@ -904,7 +902,7 @@ namespace BRIVAZA
             try
             {
                 if (IntPtr.Size == 8)
-                    return "Wow6432Node" + @"\";
+                    return @"Wow6432Node\";
                 else
                     return "";
             }

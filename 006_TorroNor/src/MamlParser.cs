@@ -544,7 +544,7 @@ namespace TorroNor
                     {
                         currentlistItem = listItemNum;
                         RowDefinition rowDef = new RowDefinition();
-                        rowDef.Height = new GridLength((double)1, GridUnitType.Star);
+                        rowDef.Height = new GridLength(1, GridUnitType.Star);
                         currentList.MAMLGrid.RowDefinitions.Add(rowDef);
                         currentListRow++;
                         StackPanel wrapper = new StackPanel();
@@ -580,7 +580,7 @@ namespace TorroNor
                     else if (data.ParentNode.Name == "listItem" && currentlistItem == listItemNum && currentlistItem != 0)
                     {
                         RowDefinition rowDef = new RowDefinition();
-                        rowDef.Height = new GridLength((double)1, GridUnitType.Star);
+                        rowDef.Height = new GridLength(1, GridUnitType.Star);
                         currentList.MAMLGrid.RowDefinitions.Add(rowDef);
                         currentListRow++;
                         
@@ -726,7 +726,7 @@ namespace TorroNor
                     columnDef2.Width = GridLength.Auto;
                     currentList.MAMLGrid.ColumnDefinitions.Add(columnDef2);
                     ColumnDefinition columnDef3 = new ColumnDefinition();
-                    columnDef3.Width = new GridLength((double)1, GridUnitType.Star);
+                    columnDef3.Width = new GridLength(1, GridUnitType.Star);
                     currentList.MAMLGrid.ColumnDefinitions.Add(columnDef3);
 
                     if (inExpander)

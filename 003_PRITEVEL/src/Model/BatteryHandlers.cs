@@ -226,7 +226,7 @@ namespace PRITEVEL.Model
 
                     // Visible only when exactly one of the two batteries is chargeable. Both or
                     // neither collapses it.
-                    if ((chargeVisible_1 && !chargeVisible_2) || (!chargeVisible_1 && chargeVisible_2 != false))
+                    if ((chargeVisible_1 && !chargeVisible_2) || (!chargeVisible_1 && chargeVisible_2))
                         GlobalDataClass.ChargeVisibility = Visibility.Visible;
                     else
                         GlobalDataClass.ChargeVisibility = Visibility.Collapsed;

@@ -51,7 +51,7 @@ namespace PRITEVEL.ViewModel
             try
             {
                 bool serviceMode = (bool)Application.Current.Properties["serviceMode"];
-                if ((bool)Application.Current.Properties["serviceMode"])
+                if (serviceMode)
                     this.ServiceModeVisibility = Visibility.Visible;
                 
                 this.isStopScan = (bool)Application.Current.Properties["stopped"];
@@ -66,7 +66,7 @@ namespace PRITEVEL.ViewModel
             if (this.isStopScan == false)
             {
                 
-                    this.addbatteryResults(); ;
+                    this.addbatteryResults();
                 
             }
             else
